@@ -103,7 +103,7 @@ public class ShipGenerator : MonoBehaviour
                         if (i + 1 < Size.x)
                         {
                             Part arrayPartNeighbour = Parts[GetArrayPosition(new Vector2(i + 1, j), Size)];
-                            if (arrayPartNeighbour != null && arrayPart.partType.ConnectableDirections.Contains(Rotated(PartType.Direction.E, arrayPart.rot)) && arrayPartNeighbour.partType.ConnectableDirections.Contains(Rotated(PartType.Direction.W, arrayPartNeighbour.rot)))
+                            if (arrayPartNeighbour != null && !arrayPartNeighbour.visited && arrayPart.partType.ConnectableDirections.Contains(Rotated(PartType.Direction.E, arrayPart.rot)) && arrayPartNeighbour.partType.ConnectableDirections.Contains(Rotated(PartType.Direction.W, arrayPartNeighbour.rot)))
                             {
                                 CreateFixedJoint2D(arrayPart, arrayPartNeighbour, PartType.Direction.E);
                                 MakePartGroup(Parts, Pgc, arrayPartNeighbour);
@@ -134,7 +134,7 @@ public class ShipGenerator : MonoBehaviour
                 Part arrayPartNeighbour = Parts[GetArrayPosition(itempos2, Size)];
                 if (arrayPartNeighbour != null)
                 {
-                    if (arrayPartNeighbour.visited == visitedStatus)
+                    if (arrayPartNeighbour.visited != visitedStatus || arrayPart.part.transform.parent == arrayPartNeighbour.part.transform.parent)
                     {
                         if (arrayPart.part.transform.parent != arrayPartNeighbour.part.transform.parent)
                         {
@@ -145,7 +145,7 @@ public class ShipGenerator : MonoBehaviour
                                 continue;
                             }
                         }
-                        else if (arrayPart.part.GetComponent<FixedJoint2D>())
+                        else
                         {
                             bool jointAlreadyExists = false;
                             FixedJoint2D[] joints = arrayPart.part.GetComponents<FixedJoint2D>();
@@ -157,6 +157,9 @@ public class ShipGenerator : MonoBehaviour
                                     break;
                                 }
                             }
+                            foreach (FixedJoint2D joint in arrayPartNeighbour.part.GetComponents<FixedJoint2D>())
+                                if (joint.connectedBody == arrayPart.part.GetComponent<Rigidbody2D>())
+                                    jointAlreadyExists = true;
                             if (!jointAlreadyExists)
                             {
                                 if (arrayPart.partType.ConnectableDirections.Contains(Rotated(DirColToCheck, arrayPart.rot)) && arrayPartNeighbour.partType.ConnectableDirections.Contains(Rotated(Opposite(DirColToCheck), arrayPartNeighbour.rot)))

@@ -56,12 +56,12 @@ public static class ShipSaving
     public static string GeneratePath(string saveFolder, string saveName)
     {
         string finalLocation = Application.persistentDataPath + "/" + saveFolder + "/" + saveName + ".Ship";
-        string[] paths = finalLocation.TrimEnd((("/" + saveName + ".Ship").ToCharArray())).Split("/".ToCharArray());
+        string[] paths = finalLocation.Remove(finalLocation.LastIndexOf('/')).Split("/".ToCharArray());
         finalLocation = string.Empty;
         foreach (string path in paths)
         {
             finalLocation += path;
-            if (!Directory.Exists(finalLocation))
+            if (path != string.Empty && !Directory.Exists(finalLocation))
                 Directory.CreateDirectory(finalLocation);
             finalLocation += "/";
         }
@@ -76,7 +76,7 @@ public static class ShipSaving
         foreach (string path in paths)
         {
             finalLocation += path;
-            if (!Directory.Exists(finalLocation))
+            if (path != string.Empty && !Directory.Exists(finalLocation))
                 Directory.CreateDirectory(finalLocation);
             finalLocation += "/";
         }

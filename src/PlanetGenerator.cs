@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PlanetGenerator : MonoBehaviour
+{
+    // In hundredths of a unit
+    public int radius;
+}
