@@ -6,12 +6,18 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test starts the game as example/ does: a fresh editor scene, its ships saved in a folder of its own.
-public abstract class GameTest
+public abstract class GameTest : System.IDisposable
 {
     protected GameTest()
     {
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         Game.Start();
+    }
+
+    public void Dispose()
+    {
+        if (Directory.Exists(Application.persistentDataPath))
+            Directory.Delete(Application.persistentDataPath, true);
     }
 
     public const string CockpitSlot = "100 360", ThrusterSlot = "100 240";
