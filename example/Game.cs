@@ -89,10 +89,10 @@ public static class Game
     public static void Run(string command)
     {
         string[] words = command.Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
-        int[] numbers = words.Skip(1).Select(int.Parse).ToArray();
+        int[] numbers = words.Skip(1).All(word => int.TryParse(word, out _)) ? words.Skip(1).Select(int.Parse).ToArray() : new int[0];
         if (words.Length == 0)
             return;
-        if (words[0] == "drag" || words[0] == "click")
+        if ((words[0] == "drag" && numbers.Length == 4) || (words[0] == "click" && numbers.Length == 2))
         {
             Mouse(numbers[0], numbers[1]);
             Input.buttonDown = true;
@@ -105,7 +105,7 @@ public static class Game
         }
         else if (words[0] == "save")
             SaveButton.SaveShip();
-        else if (words[0] == "frames")
+        else if (words[0] == "frames" && numbers.Length == 1)
             for (int i = 0; i < numbers[0]; i++)
                 Engine.Frame();
         else

@@ -43,6 +43,8 @@ public class EditorTests : GameTest
     [Fact]
     public void PlacingAPartSnapsItToItsCellSelectsItAndRefillsTheSlot()
     {
+        Game.Run("drag " + CockpitSlot + " x 330");
+        Assert.Empty(GridGenerator.GridArray);
         Game.Run("drag " + CockpitSlot + " 386 330");
         Assert.Equal("Cockpit(3,4)", Grid());
         AssertSnapped();
