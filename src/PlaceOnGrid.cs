@@ -134,16 +134,16 @@ public class PlaceOnGrid : MonoBehaviour
                             if (transform.position.y > j * 0.16 + gridPos.y && transform.position.y < (j + 1) * 0.16 + gridPos.y)
                             {
                                 GetComponent<SpriteRenderer>().sortingLayerName = "Ship";
-                                bool positionEmpty = false;
+                                bool positionOccupied = false;
                                 foreach (GridGenerator.GridGameObject gameObjectInGrid in GridGenerator.GridArray)
                                 {
                                     if (gameObjectInGrid.x == i && gameObjectInGrid.y == j)
                                     {
-                                        positionEmpty = true;
+                                        positionOccupied = true;
                                         partToReplace = gameObjectInGrid;
                                     }
                                 }
-                                if (!positionEmpty)
+                                if (!positionOccupied)
                                 {
                                     transform.position = new Vector2(i * 0.16f + (0.5f * 0.16f), j * 0.16f + (0.5f * 0.16f)) + gridPos;
                                     GridGenerator.selectedPart = ThisPart;
