@@ -40,7 +40,7 @@ public class ShipGenerator : MonoBehaviour
             Centres = new List<GameObject>();
             for (int i = 0; i < Ship.Parts.Length; i++)
             {
-                GameObject part = Instantiate(Ship.Parts[i].PartType.GeneratorPrefab, Ship.Parts[i].Position * 0.16f + Position, Quaternion.Euler(new Vector3(0, 0, -Ship.Parts[i].Rotation)), GetComponent<Transform>());
+                GameObject part = Instantiate(Ship.Parts[i].PartType.GeneratorPrefab, Ship.Parts[i].Position * 0.16f + Position, Quaternion.Euler(new Vector3(0, 0, -Ship.Parts[i].Rotation)), transform);
                 if (Ship.Parts[i].PartType.name == "Cockpit")
                     Centres.Add(part);
 
@@ -119,28 +119,25 @@ public class ShipGenerator : MonoBehaviour
 
     void MakePartGroup(Part[] Parts, PartGroupController pgc, Part arrayPart)
     {
-        bool visitedStatus = true;
-
         pgc.PartGroup.Add(arrayPart);
         arrayPart.part.transform.parent = pgc.transform;
         arrayPart.visited = true;
         for (int i = 0; i < 4; i++)
         {
-            PartType.Direction DirColToCheck = (PartType.Direction)i;
-            Vector2 itempos = GetVector(DirColToCheck);
-            Vector2 itempos2 = itempos + ArrayPosOf(arrayPart);
-            if (itempos2.x < Size.x && itempos2.x >= 0 && itempos2.y < Size.y && itempos2.y >= 0)
+            PartType.Direction direction = (PartType.Direction)i;
+            Vector2 neighbourPos = GetVector(direction) + ArrayPosOf(arrayPart);
+            if (neighbourPos.x < Size.x && neighbourPos.x >= 0 && neighbourPos.y < Size.y && neighbourPos.y >= 0)
             {
-                Part arrayPartNeighbour = Parts[GetArrayPosition(itempos2, Size)];
+                Part arrayPartNeighbour = Parts[GetArrayPosition(neighbourPos, Size)];
                 if (arrayPartNeighbour != null)
                 {
-                    if (arrayPartNeighbour.visited != visitedStatus || arrayPart.part.transform.parent == arrayPartNeighbour.part.transform.parent)
+                    if (!arrayPartNeighbour.visited || arrayPart.part.transform.parent == arrayPartNeighbour.part.transform.parent)
                     {
                         if (arrayPart.part.transform.parent != arrayPartNeighbour.part.transform.parent)
                         {
-                            if (arrayPart.partType.ConnectableDirections.Contains(Rotated(DirColToCheck, arrayPart.rot)) && arrayPartNeighbour.partType.ConnectableDirections.Contains(Rotated(Opposite(DirColToCheck), arrayPartNeighbour.rot)))
+                            if (arrayPart.partType.ConnectableDirections.Contains(Rotated(direction, arrayPart.rot)) && arrayPartNeighbour.partType.ConnectableDirections.Contains(Rotated(Opposite(direction), arrayPartNeighbour.rot)))
                             {
-                                CreateFixedJoint2D(arrayPart, arrayPartNeighbour, DirColToCheck);
+                                CreateFixedJoint2D(arrayPart, arrayPartNeighbour, direction);
                                 MakePartGroup(Parts, pgc, arrayPartNeighbour);
                                 continue;
                             }
@@ -162,9 +159,9 @@ public class ShipGenerator : MonoBehaviour
                                     jointAlreadyExists = true;
                             if (!jointAlreadyExists)
                             {
-                                if (arrayPart.partType.ConnectableDirections.Contains(Rotated(DirColToCheck, arrayPart.rot)) && arrayPartNeighbour.partType.ConnectableDirections.Contains(Rotated(Opposite(DirColToCheck), arrayPartNeighbour.rot)))
+                                if (arrayPart.partType.ConnectableDirections.Contains(Rotated(direction, arrayPart.rot)) && arrayPartNeighbour.partType.ConnectableDirections.Contains(Rotated(Opposite(direction), arrayPartNeighbour.rot)))
                                 {
-                                    CreateFixedJoint2D(arrayPart, arrayPartNeighbour, DirColToCheck);
+                                    CreateFixedJoint2D(arrayPart, arrayPartNeighbour, direction);
                                     continue;
                                 }
                             }
