@@ -71,7 +71,7 @@ public static class ShipSaving
     public static string GeneratePath()
     {
         string finalLocation = Application.persistentDataPath + "/Ships/Ship.Ship";
-        string[] paths = finalLocation.TrimEnd((("/Ship.Ship").ToCharArray())).Split("/".ToCharArray());
+        string[] paths = finalLocation.TrimEnd("/Ship.Ship".ToCharArray()).Split("/".ToCharArray());
         finalLocation = string.Empty;
         foreach (string path in paths)
         {
