@@ -1,6 +1,6 @@
 // Plays the Unity engine's part, and no more: it holds the game's part type assets, builds the editor scene and
 // the "Test Scene" (engine scenes are not written), turns commands on standard input into mouse actions and frames,
-// and prints what the screen shows. Every job is done by the game's own classes in src/.
+// and prints what the screen shows. Every action is done by the game's own classes in src/.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
